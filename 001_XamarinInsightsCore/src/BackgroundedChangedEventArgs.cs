@@ -1,0 +1,14 @@
+using System;
+
+namespace Xamarin.InsightsCore
+{
+	class BackgroundedChangedEventArgs: EventArgs
+	{
+		/// <summary>
+		/// Raised when the app enters or leaves the background.
+		/// </summary>
+		public BackgroundedChangedEventArgs (bool isBackgrounded)
+		{
+		}
+	}
+}

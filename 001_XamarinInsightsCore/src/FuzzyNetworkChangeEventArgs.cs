@@ -1,0 +1,15 @@
+using System;
+using Xamarin.InsightsCore.States;
+
+namespace Xamarin.InsightsCore
+{
+	class FuzzyNetworkChangeEventArgs: EventArgs
+	{
+		/// <summary>
+		/// Raised with the newly detected coarse network state.
+		/// </summary>
+		public FuzzyNetworkChangeEventArgs (FuzzyNetworkState state)
+		{
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using System.Diagnostics;
+
+namespace Xamarin.InsightsCore
+{
+	internal class PlatformStopWatch : IStopwatch
+	{
+		readonly Stopwatch stopwatch;
+
+		public PlatformStopWatch()
+		{
+			stopwatch = new Stopwatch();
+		}
+
+		public void Start()
+		{
+			stopwatch.Start();
+		}
+
+		public void Stop()
+		{
+			stopwatch.Stop();
+		}
+
+		public void Restart()
+		{
+			stopwatch.Restart();
+		}
+
+		public long ElapsedMilliseconds
+		{
+			get { return stopwatch.ElapsedMilliseconds; }
+		}
+	}
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Security.Cryptography;
+using System.IO;
+
+using Xamarin.InsightsCore.Json;
+using Xamarin.InsightsCore.States;
+
+using Xamarin.InsightsCore;
+using Log = System.Diagnostics.Debug;
+
+namespace Xamarin.InsightsCore
+{
+	internal partial class WebPoster40 : IWebPoster
+	{
+		public void WebPostBlob(string host, string apiKey, ApiBlob blob)
+		{
+			try
+			{
+				// The endpoint is resolved against the host URI, so a leading slash in it replaces
+				// the host's path.
+				var endpointUri = new Uri(new Uri(host), blob.Endpoint);
+				HttpWebRequest request;
+
+				// Endpoints ending in "ts" are sent without the api query parameter.
+				if (blob.Endpoint.EndsWith("ts"))
+				{
+					request = (HttpWebRequest)WebRequest.Create(endpointUri);
+				}
+				else
+				{
+					request = (HttpWebRequest)WebRequest.Create(endpointUri.ToString() + "?api=" + apiKey);
+				}
+
+				request.ContentType = "application/json";
+				request.Method = "POST";
+				// A timeout of -1 means the request never times out.
+				request.Timeout = -1;
+
+				request.BeginGetRequestStream(result =>
+				{
+					// finish getting request stream
+					var reqstream = request.EndGetRequestStream(result);
+
+					// Closing the writer also closes the request stream, which finishes the
+					// request body.
+					using (var swriter = new StreamWriter(reqstream))
+					{
+						swriter.Write(blob.DataString);
+						swriter.Flush();
+						swriter.Close();
+					}
+
+					request.BeginGetResponse(innerResult =>
+					{
+						try
+						{
+						} catch (Exception error)
+						{
+						}
+
+					}, null);
+
+				}, null);
+			}
+			catch(Exception e)
+			{
+			}
+		}
+
+		public void WebPostString(string endpoint, string json, WebPosterCompression compressionType = WebPosterCompression.GZip)
+		{
+			try
+			{
+				var uri = new Uri(endpoint);
+				var request = WebRequest.Create(uri);
+				request.ContentType = "application/json";
+				request.Method = "POST";
+				request.Timeout = -1;
+
+				request.BeginGetRequestStream(result =>
+				{
+					var requestStream = request.EndGetRequestStream(result);
+
+					WriteStringToStream(requestStream, json, compressionType);
+
+					try
+					{
+						request.BeginGetResponse(innerResult =>
+						{
+						}, null);
+					} catch (Exception error) {
+					}
+
+				}, null);
+
+			}
+			catch(Exception e)
+			{
+			}
+		}
+
+		/// <summary>
+		/// The UTF-8 encoding has no byte order mark. The caller's stream is always disposed at the
+		/// end.
+		/// </summary>
+		static void WriteStringToStream(Stream stream, string content, WebPosterCompression compressionType)
+		{
+			var encoding = new UTF8Encoding(false);
+			var bytes = encoding.GetBytes(content);
+
+			if (compressionType == WebPosterCompression.None)
+			{
+				stream.Write(bytes, 0, bytes.Length);
+			}
+			else
+			{
+				// The compressing wrapper is disposed first, which flushes the compressed data
+				// before the underlying stream is closed.
+				using (var compressionStream = Device.PlatformServices.GetCompressedStream(stream, CompressionMode.Compress))
+				{
+					compressionStream.Write(bytes, 0, bytes.Length);
+				}
+			}
+
+			stream.Dispose();
+		}
+	}
+}

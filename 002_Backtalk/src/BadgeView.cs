@@ -1,0 +1,56 @@
+#if __UNIFIED__
+using Foundation;
+using UIKit;
+using CoreGraphics;
+using System.Drawing;
+using CoreAnimation;
+#else
+using MonoTouch.UIKit;
+using MonoTouch.Foundation;
+using MonoTouch.CoreGraphics;
+using System.Drawing;
+using MonoTouch.CoreAnimation;
+#endif
+
+namespace Backtalk
+{
+	public partial class BadgeView : UILabel
+	{
+		const float height = 14f;
+		int badgeNumber = 0;
+		
+		public BadgeView ()
+		{
+			this.Font = UIFont.BoldSystemFontOfSize (12.0f);
+			this.AutosizesSubviews = true;
+		}
+
+		public int BadgeNumber {
+			set {
+				badgeNumber = value;
+				if (value == 0)
+				{
+					Alpha = 0.0f;
+				}
+				else
+				{
+					Alpha = 1.0f;
+					Text = badgeNumber.ToString() + " new";
+					CalculateSize();
+				}
+			}
+		}
+	
+		void CalculateSize()
+		{
+			var rect = StringRectForSize(Text, this.Font);
+			var height = rect.Height;
+            var width = rect.Width + 5;
+            var frame = new CGRect(0.0f, 0.0f, width+1.0f, height+1.0f);
+            Frame = frame;
+            this.SetNeedsDisplay();
+            this.SizeToFit();
+
+		}
+	}
+}

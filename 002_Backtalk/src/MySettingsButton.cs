@@ -1,0 +1,29 @@
+#if __UNIFIED__
+using UIKit;
+using CoreGraphics;
+using CoreText;
+using Foundation;
+using CoreFoundation;
+#else
+using MonoTouch.UIKit;
+using MonoTouch.CoreGraphics;
+using MonoTouch.CoreText;
+using MonoTouch.Foundation;
+using MonoTouch.CoreFoundation;
+#endif
+
+namespace Backtalk
+{
+	public class MySettingsButton : CustomButton
+	{
+		public MySettingsButton ()
+		{
+		}
+
+		public override void DrawCanvas(CGRect frame)
+		{
+		}
+		
+		
+	}
+}
