@@ -9,6 +9,9 @@ namespace Xamarin.InsightsCore
 		/// </summary>
 		public BackgroundedChangedEventArgs (bool isBackgrounded)
 		{
+			State = isBackgrounded;
 		}
+
+		public readonly bool State;
 	}
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Threading.Tasks;
 
 namespace Xamarin.InsightsCore
@@ -23,6 +25,43 @@ namespace Xamarin.InsightsCore
 		}
 
 		/// <summary>
+		/// What is (or soon will be) on disk: the hash of the string set, or the string itself
+		/// with DoNotHash; read from disk until set, empty when nothing was stored.
+		/// </summary>
+		public string Value
+		{
+			get
+			{
+				if (hash == null)
+				{
+					try
+					{
+						using (var reader = new StreamReader(Device.PlatformServices.GetFileReadStream(id).Result))
+							hash = reader.ReadToEnd();
+					}
+					catch (Exception)
+					{
+						hash = "";
+					}
+				}
+				return hash;
+			}
+			set
+			{
+				hash = DoNotHash ? value : Device.PlatformServices.GenerateHash(value);
+				QueueFlush();
+			}
+		}
+
+		/// <summary>
+		/// Writes now, without waiting for the queued flush.
+		/// </summary>
+		public void Flush()
+		{
+			SaveToDisk(null);
+		}
+
+		/// <summary>
 		/// Only one flush is pending at a time. An empty id means the string is never written to
 		/// disk.
 		/// </summary>
@@ -41,6 +80,12 @@ namespace Xamarin.InsightsCore
 
 		void SaveToDisk(Task task)
 		{
+			flushQueued = false;
+			if (hash == null)
+				return;
+			using (var writer = new StreamWriter(Device.PlatformServices.GetFileWriteStreamBlocking(id)))
+				writer.Write(hash);
+			FlushedToDisk?.Invoke(this);
 		}
 	}
 }

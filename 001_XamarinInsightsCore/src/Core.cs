@@ -14,8 +14,13 @@ namespace Xamarin.InsightsCore
 		public static DateTime LastDetectTime;
 		public static Guid LastCrashBlobId;
 
+		/// <summary>
+		/// The state of the report about to be handled: detected now, under a new id.
+		/// </summary>
 		public static void Load()
 		{
+			LastDetectTime = DateTime.UtcNow;
+			LastCrashBlobId = Guid.NewGuid();
 		}
 	}
 }
@@ -27,6 +32,8 @@ namespace Xamarin.InsightsCore
 		internal WebApi WebApi;
 
 		bool disableCollection, disableDataCommunication;
+		bool disableExceptionCatching, forceDataCommunication;
+		internal static volatile bool ShutdownRequested;
 		bool silentDisable;
 		volatile string userIdentity;
 		readonly CachedString cachedIdentity;
@@ -48,12 +55,17 @@ namespace Xamarin.InsightsCore
 
 		public Core()
 		{
+			cachedIdentity = new CachedString(Resources.StoredIdentityHash);
+			cachedDeviceInfo = new CachedString(Resources.StoredDeviceInfoHash);
 		}
 
 		public bool ForceDataCommunication
 		{
 			set
 			{
+				forceDataCommunication = value;
+				if (WebApi != null)
+					WebApi.networkAvailability.ForceCommunication = value;
 			}
 		}
 
@@ -61,6 +73,7 @@ namespace Xamarin.InsightsCore
 		{
 			set
 			{
+				disableCollection = value;
 			}
 		}
 
@@ -68,6 +81,7 @@ namespace Xamarin.InsightsCore
 		{
 			set
 			{
+				disableDataCommunication = value;
 			}
 		}
 
@@ -75,6 +89,7 @@ namespace Xamarin.InsightsCore
 		{
 			set
 			{
+				disableExceptionCatching = value;
 			}
 		}
 
@@ -100,6 +115,41 @@ namespace Xamarin.InsightsCore
 			InitializeWithAllOptions(null, mockWebApi);
 		}
 
+		/// <summary>
+		/// Runs once: a second call does nothing. The environment variable INSIGHTS_HOST, when
+		/// set, names the host the WebApi posts to.
+		/// </summary>
+		void InitializeWithAllOptions(string apiKey, WebApi mockWebApi)
+		{
+			if (initialized)
+				return;
+			if (string.IsNullOrEmpty(apiKey) && mockWebApi == null)
+				throw new InvalidInitialization("Initialize needs an api key");
+			initialized = true;
+
+			var host = Environment.GetEnvironmentVariable("INSIGHTS_HOST");
+			WebApi = mockWebApi ?? (string.IsNullOrEmpty(host) ? new WebApi(apiKey) : new WebApi(apiKey, host));
+			WebApi.networkAvailability.ForceCommunication = forceDataCommunication;
+
+			var platformServices = Device.PlatformServices;
+			if (!disableExceptionCatching)
+			{
+				platformServices.UnhandledException += PlatformServicesOnUnhandledException;
+				TaskScheduler.UnobservedTaskException += TaskSchedulerOnUnobservedTaskException;
+			}
+			platformServices.InternalException += HandleInternalException;
+			platformServices.BackgroundStateChange += OnPlatformBackgroundStateChange;
+			platformServices.Terminating += OnPlatformTerminating;
+			platformServices.NewCrashBlob += OnNewCrashBlob;
+			platformServices.NetworkChanged += OnNetworkChanged;
+			MessageBus.AddListener(MessageBusEvent.SendDeviceInfo, OnSendDeviceInfo);
+
+			platformServices.Ready();
+			DeviceInfoCheck();
+			// Posts what earlier runs left behind.
+			WebApi.QueueCommunication();
+		}
+
 		void OnNetworkChanged(object sender, FuzzyNetworkChangeEventArgs fuzzyNetworkChangeEventArgs)
 		{
 			WebApi.networkAvailability.NetworkState = fuzzyNetworkChangeEventArgs.State;
@@ -107,7 +157,7 @@ namespace Xamarin.InsightsCore
 
 		void OnNewCrashBlob(object source, PortableCrashBlobEventArgs args)
 		{
-			
+			ReportCrashBlob(args.Blob, args.BlobType);
 		}
 
 		//TRAITS        IDENTIFY
@@ -128,6 +178,7 @@ namespace Xamarin.InsightsCore
 				}
 
 				WebApi.SubmitIdentifyInformation(uid, key, value);
+				MessageBus.FireEvent(MessageBusEvent.SendDeviceInfo);
 				WebApi.QueueCommunication();
 			}
 			catch (Exception exception)
@@ -157,6 +208,7 @@ namespace Xamarin.InsightsCore
 				}
 
 				WebApi.SubmitIdentifyInformation(uid, data);
+				MessageBus.FireEvent(MessageBusEvent.SendDeviceInfo);
 				WebApi.QueueCommunication();
 			}
 			catch (Exception exception)
@@ -273,18 +325,49 @@ namespace Xamarin.InsightsCore
 
 		void OnBackgroundStateChange(bool backgroundState)
 		{
+			TrackAppState(backgroundState ? Resources.TrackStrings.AppBackgrounded : Resources.TrackStrings.AppResumed);
 		}
 
+		/// <summary>
+		/// Also writes the device info hash now: the process may end before its delayed write.
+		/// </summary>
 		void OnTerminating()
 		{
+			ShutdownRequested = true;
+			TrackAppState(Resources.TrackStrings.AppTerminated);
+			cachedDeviceInfo.Flush();
 		}
 
+		void TrackAppState(string status)
+		{
+			Track(Resources.TrackStrings.AppState, new Dictionary<string, string> { { Resources.TrackStrings.AppStatus, status } });
+			WebApi.Journal.WriteToDisk();
+		}
+
+		/// <summary>
+		/// Sends the device info when forced or when its hash differs from the stored one.
+		/// </summary>
 		void DeviceInfoCheck(bool forceUpdate = false)
 		{
+			if (disableDataCommunication || silentDisable)
+			{
+				return;
+			}
+
+			var deviceInfoData = Device.PlatformServices.GetDeviceInfoData().Result;
+			if (!forceUpdate && cachedDeviceInfo.Value == Device.PlatformServices.GenerateHash(TinyJson.Serialize(deviceInfoData)))
+			{
+				return;
+			}
+
+			WebApi.SubmitDeviceInfo(new DeviceInfo(WebApi.API_REVISION, WebApi.LinkedIdentity) { DeviceInfoData = deviceInfoData });
+			WriteStoredDeviceInfohash(deviceInfoData);
+			WebApi.QueueCommunication();
 		}
 
 		internal void WriteStoredDeviceInfohash(DeviceInfoData deviceInfoData)
 		{
+			cachedDeviceInfo.Value = TinyJson.Serialize(deviceInfoData);
 		}
 
 		void OnUnhandledException(Exception exception)

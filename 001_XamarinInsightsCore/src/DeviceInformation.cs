@@ -1,8 +1,14 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
@@ -84,6 +90,23 @@ namespace Xamarin.InsightsCore
 			int /*host_flavor_t*/ flavor,    
 			ref vm_statistics host_info,
 			ref int /*mach_msg_type_number_t*/ host_info_count);
+
+		/// <summary>
+		/// Bytes of memory this process uses (its working set).
+		/// </summary>
+		public static long MemoryUsage()
+		{
+			using (var process = Process.GetCurrentProcess())
+				return process.WorkingSet64;
+		}
+
+		/// <summary>
+		/// Bytes of memory the runtime sees on this machine.
+		/// </summary>
+		public static long TotalMemory
+		{
+			get { return GC.GetGCMemoryInfo().TotalAvailableMemoryBytes; }
+		}
 	}
 
 	/// <summary>
@@ -146,6 +169,19 @@ namespace Xamarin.InsightsCore
 
 			return false;
 
+		}
+
+		/// <summary>
+		/// Like IsHostReachable, for an address.
+		/// </summary>
+		public static bool IsNetworkAvailable(IPAddress address)
+		{
+			var r = new NetworkReachability(address);
+			var status = r.TryGetFlags(out NetworkReachabilityFlags flags)
+					&& IsReachableWithoutRequiringConnection(flags);
+
+			r.Dispose();
+			return status;
 		}
 
 		public static bool IsAdHocWiFiNetworkAvailable()
@@ -225,6 +261,7 @@ namespace Xamarin.InsightsCore
 			};
 
 			backgroundObserver = backgroundStateObserver;
+			AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
 
 			// Creating the handler turns on the shared native crash reporter, so this must run
 			// early enough to catch crashes.
@@ -267,10 +304,127 @@ namespace Xamarin.InsightsCore
 
 		public void InjectMockEventEmitter(IMockUnhandledExceptionEventEmitter eventEmitter)
 		{
+			eventEmitter.UnhandledException += MockOnUnhandledException;
+		}
+
+		/// <summary>
+		/// The app's storage folder under this machine's home; a relative id names a file in it.
+		/// </summary>
+		static string StoragePath(string id)
+		{
+			var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "XamarinInsights");
+			Directory.CreateDirectory(folder);
+			return Path.Combine(folder, id);
+		}
+
+		public string GetDeviceId()
+		{
+			return Device.Id;
+		}
+
+		public bool IsBackgrounded()
+		{
+			return backgroundObserver.IsBackgrounded;
+		}
+
+		public IExceptionProcessor GetExceptionProcessor()
+		{
+			return new DefaultExceptionProcessor();
+		}
+
+		public Assembly[] GetAssemblies()
+		{
+			return AppDomain.CurrentDomain.GetAssemblies();
+		}
+
+		public Task<AppState> GetAppState()
+		{
+			return Task.Run(() => GetAppStateBlocking());
+		}
+
+		public Task<DeviceState> GetDeviceState()
+		{
+			return Task.Run(() => GetDeviceStateBlocking());
+		}
+
+		public Task<DeviceInfoData> GetDeviceInfoData()
+		{
+			return Task.Run(() => HardwareDetector.DeviceInfoData);
+		}
+
+		public Task<Stream> GetFileReadStream(string id)
+		{
+			return Task.FromResult<Stream>(File.OpenRead(StoragePath(id)));
+		}
+
+		public Task<Stream> GetFileWriteStream(string id)
+		{
+			return Task.FromResult(GetFileWriteStreamBlocking(id));
+		}
+
+		public Stream GetFileWriteStreamBlocking(string id)
+		{
+			return File.Create(StoragePath(id));
+		}
+
+		/// <summary>
+		/// File names (not paths) in the storage folder.
+		/// </summary>
+		public string[] GetDirectoryListing()
+		{
+			return Directory.GetFiles(StoragePath("")).Select(Path.GetFileName).ToArray();
 		}
 
 		public void DeleteFile(string filename)
 		{
+			File.Delete(StoragePath(filename));
+		}
+
+		public AppState GetAppStateBlocking()
+		{
+			return new AppState { Backgrounded = IsBackgrounded(), MemoryUse = HardwareDetector.MemoryUse, Orientation = HardwareDetector.Orientation };
+		}
+
+		public DeviceState GetDeviceStateBlocking()
+		{
+			return HardwareDetector.DeviceState;
+		}
+
+		public string GetAppVersion()
+		{
+			return NSBundle.MainBundle.ObjectForInfoDictionary("CFBundleShortVersionString")?.ToString();
+		}
+
+		public bool IsCompressedStreamSupported()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Gzip; the states' CompressionMode is numbered unlike System.IO.Compression's.
+		/// </summary>
+		public Stream GetCompressedStream(Stream stream, CompressionMode compressionMode)
+		{
+			return CompressionHandler.GetGzipCompressedStream(stream, compressionMode == CompressionMode.Compress
+				? System.IO.Compression.CompressionMode.Compress : System.IO.Compression.CompressionMode.Decompress);
+		}
+
+		public IWebPoster CreateWebPoster()
+		{
+			return new WebPoster40();
+		}
+
+		public IStopwatch GetStopwatch()
+		{
+			return new PlatformStopWatch();
+		}
+
+		/// <summary>
+		/// SHA-256 of the UTF-8 bytes, in hex.
+		/// </summary>
+		public string GenerateHash(string input)
+		{
+			return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(input)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -292,6 +446,7 @@ namespace Xamarin.InsightsCore
 
 			ThreadPool.QueueUserWorkItem(o =>
 			{
+				HandlePendingCrashReporterReport();
 			});
 		}
 
@@ -318,6 +473,7 @@ namespace Xamarin.InsightsCore
 					// Handler exceptions are swallowed so that one bad report does not stop the
 					// others from being delivered.
 					if (NewCrashBlob != null) NewCrashBlob(this, new PortableCrashBlobEventArgs(new CrashBlob(report, CrashReportState.LastCrashedInBackground, CrashReportState.LastCrashBlobId, CrashReportState.LastDetectTime)));
+					crashReporterHandler.PurgePendingCrashReport();
 				}
 				catch (Exception exc)
 				{

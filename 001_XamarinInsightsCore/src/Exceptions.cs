@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Xamarin.InsightsCore
 {
@@ -43,6 +44,27 @@ namespace Xamarin.InsightsCore
 			: base("Ignoring a previously stopped track")
 		{
 		}
+	}
+
+	/// <summary>
+	/// Stands for a reported exception (its inner exception) with extra key/value pairs.
+	/// </summary>
+	internal class SerializeableExceptionInfo : Exception
+	{
+		public Dictionary<string, string> ExtraInfo;
+
+		public SerializeableExceptionInfo(Exception exception)
+			: base(exception?.Message, exception)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Sources that mark what Insights reports about itself.
+	/// </summary>
+	internal static class InternalMetadata
+	{
+		public const string INTERNAL_DIAGNOSTIC = "InternalDiagnostic";
 	}
 
 	internal class InvalidInitialization : Exception

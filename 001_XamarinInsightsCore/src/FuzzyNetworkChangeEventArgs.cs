@@ -10,6 +10,9 @@ namespace Xamarin.InsightsCore
 		/// </summary>
 		public FuzzyNetworkChangeEventArgs (FuzzyNetworkState state)
 		{
+			State = state;
 		}
+
+		public readonly FuzzyNetworkState State;
 	}
 }

@@ -205,16 +205,16 @@ namespace Xamarin.InsightsCore
 		/// </summary>
 		public static FuzzyNetworkState FuzzyNetworkState
 		{
-			// Reports No only when the None or Loopback probes succeed. Everything else counts as
-			// Full.
+			// Reports None only when the None or Loopback probes succeed. Everything else counts as
+			// Unlimited.
 			get
 			{
 				if (Reachability.IsNetworkAvailable(IPAddress.None) || Reachability.IsNetworkAvailable(IPAddress.Loopback))
 				{
-					return FuzzyNetworkState.No;
+					return FuzzyNetworkState.None;
 				}
 
-				return FuzzyNetworkState.Full;
+				return FuzzyNetworkState.Unlimited;
 			}
 		}
 

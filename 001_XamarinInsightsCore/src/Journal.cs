@@ -1,9 +1,13 @@
 using System;
 using Xamarin.InsightsCore.Json;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Threading;
 using Xamarin.InsightsCore;
+using Xamarin.InsightsCore.States;
 
 namespace Xamarin.InsightsCore
 {
@@ -18,12 +22,17 @@ namespace Xamarin.InsightsCore
 		public string JournalName;
 
 		public Journal(string apikey, IEnumerable<ApiBlob> blobs)
+			: base(blobs)
 		{
+			SetJournalName(-1, apikey, null);
 		}
 
 		public Journal(string apikey, string journalName, int timestamp, string uniqueKey,
 			IEnumerable<ApiBlob> blobs)
+			: base(blobs)
 		{
+			JournalName = journalName;
+			Timestamp = timestamp;
 		}
 
 		/// <summary>
@@ -61,27 +70,62 @@ namespace Xamarin.InsightsCore
 			SavedJournal?.Invoke(this);
 		}
 
+		/// <summary>
+		/// Called under the lock: one check at a time, five seconds after a change.
+		/// </summary>
 		void QueueCheckJournalShouldWrite()
 		{
+			if (writeJournalCheckTask != null && !writeJournalCheckTask.IsCompleted)
+				return;
+
+			writeJournalCheckCancelToken = new CancellationTokenSource();
+			writeJournalCheckTask = Task.Delay(1000 * 5, writeJournalCheckCancelToken.Token).ContinueWith(CheckJournalShouldWrite);
 		}
 
 		internal void CheckJournalShouldWrite(Task obj)
 		{
+			if (obj.IsCanceled)
+				return;
+
+			lock (myLock)
+			{
+				if (changeSinceLastWrite) WriteToDisk();
+			}
 		}
 
+		/// <summary>
+		/// A timestamp of -1 means now (seconds since 1970); a null unique key gets a new one.
+		/// </summary>
 		internal void SetJournalName(int timestamp, string apiKey, string uniqueKey = null)
 		{
+			Timestamp = timestamp < 0 ? (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() : timestamp;
+			JournalName = string.Format(Resources.JournalFilename, Timestamp, apiKey, uniqueKey ?? Guid.NewGuid().ToString("N"));
 		}
 
+		/// <summary>
+		/// Writes the blobs, gzipped, to the file JournalName in the storage folder.
+		/// </summary>
 		internal void WriteToDisk()
 		{
+			lock (myLock)
+			{
+				using (var file = Device.PlatformServices.GetFileWriteStreamBlocking(JournalName))
+				using (var compressed = Device.PlatformServices.GetCompressedStream(file, CompressionMode.Compress))
+				using (var writer = new StreamWriter(compressed))
+					writer.Write(JsonRepresentation);
+
+				changeSinceLastWrite = false;
+			}
+
+			OnSavedJournal();
 		}
 
 		public string JsonRepresentation
 		{
 			get
 			{
-				return null;
+				lock (myLock)
+					return TinyJson.Serialize(ToArray());
 			}
 		}
 
@@ -89,16 +133,28 @@ namespace Xamarin.InsightsCore
 		{
 			get
 			{
-				return 0;
+				lock (myLock)
+					return this.Sum(blob => blob.DataString.Length);
 			}
 		}
 
 		internal void Enqueue(ApiBlob blob)
 		{
+			lock (myLock)
+			{
+				base.Enqueue(blob);
+				changeSinceLastWrite = true;
+				QueueCheckJournalShouldWrite();
+			}
 		}
 
 		public void Clear()
 		{
+			lock (myLock)
+			{
+				base.Clear();
+				changeSinceLastWrite = true;
+			}
 		}
 
 		/// <summary>
@@ -128,6 +184,21 @@ namespace Xamarin.InsightsCore
 		public string JournalName;
 		public int Timestamp;
 		public string UniqueKey;
+
+		/// <summary>
+		/// Reads the fields out of a journal file name; throws JournalFilenameIsNotValid for other names.
+		/// </summary>
+		public JournalFilenameMangler(string filename)
+		{
+			var match = Regex.Match(filename, Resources.JournalFilenameMatch);
+			if (!match.Success)
+				throw new JournalFilenameIsNotValid(filename);
+
+			JournalName = filename;
+			ApiKey = match.Groups["apikey"].Value;
+			Timestamp = int.Parse(match.Groups["timestamp"].Value);
+			UniqueKey = match.Groups["uniquekey"].Value;
+		}
 	}
 
 	internal static class JournalManager
@@ -135,6 +206,22 @@ namespace Xamarin.InsightsCore
 		public static void DeleteJournal(string journalFilename)
 		{
 			Device.PlatformServices.DeleteFile(journalFilename);
+		}
+
+		/// <summary>
+		/// Reads back a journal that WriteToDisk wrote.
+		/// </summary>
+		public static Journal ReadJournal(JournalFilenameMangler journalFile)
+		{
+			string json;
+			using (var file = Device.PlatformServices.GetFileReadStream(journalFile.JournalName).Result)
+			using (var compressed = Device.PlatformServices.GetCompressedStream(file, CompressionMode.Decompress))
+			using (var reader = new StreamReader(compressed))
+				json = reader.ReadToEnd();
+
+			var blobs = Regex.Matches(json, Resources.JournalDeSerializeMatcher).Select(match => new ApiBlob(match.Groups["endpoint"].Value,
+				int.Parse(match.Groups["apiRevision"].Value), Regex.Unescape(match.Groups["dataString"].Value)));
+			return new Journal(journalFile.ApiKey, journalFile.JournalName, journalFile.Timestamp, journalFile.UniqueKey, blobs);
 		}
 	}
 }

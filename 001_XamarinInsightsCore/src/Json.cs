@@ -213,5 +213,10 @@ namespace Xamarin.InsightsCore.Json
 		public DeviceState DeviceState;
 		public ExceptionMessage RawStackTrace;
 		public string Source;
+
+		public RawException(int apiRevision, string linkedIdentity)
+			: base(apiRevision, linkedIdentity)
+		{
+		}
 	}
 }

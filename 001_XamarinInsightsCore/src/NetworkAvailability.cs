@@ -16,25 +16,41 @@ namespace Xamarin.InsightsCore
 		{
 			set
 			{
+				forceCommunication = value;
 			}
 		}
 
 
+		/// <summary>
+		/// Seconds since 1970, kept on disk as Resources.StoredLastCommunicationTime.
+		/// </summary>
 		public int LastCommunicationTime
 		{
 			set
 			{
+				lastCommunicationTime = value;
+				lastCommunicationTimeCache.Value = value.ToString();
 			}
 		}
 
 		public NetworkAvailability(IWebPoster clientPoster)
 		{
+			this.clientPoster = clientPoster;
+			lastCommunicationTimeCache = new CachedString(Resources.StoredLastCommunicationTime, true);
 		}
 
+		/// <summary>
+		/// Whether to communicate: forced, set active, or while the network state is not None.
+		/// </summary>
 		public bool IsActive
 		{
+			get
+			{
+				return forceCommunication || isActiveOverride || NetworkState != FuzzyNetworkState.None;
+			}
 			set
 			{
+				isActiveOverride = value;
 			}
 		}
 	}

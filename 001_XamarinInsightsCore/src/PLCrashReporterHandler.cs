@@ -63,7 +63,7 @@ namespace Xamarin.InsightsCore
 			}
 		}
 
-		private void PurgePendingCrashReport()
+		internal void PurgePendingCrashReport()
 		{
 			crashReporter.PurgePendingCrashReport();
 		}

@@ -1,4 +1,5 @@
 using System;
+using Xamarin.InsightsCore.Json;
 
 namespace Xamarin.InsightsCore
 {
@@ -17,7 +18,12 @@ namespace Xamarin.InsightsCore
 			BlobType = type;
 		}
 
-		public byte[] Blob { set { blob = value; } }
-		public string BlobType { set { blobType = value; } }
+		public PortableCrashBlobEventArgs (CrashBlob crashBlob)
+			: this (crashBlob.Blob, crashBlob.BlobType)
+		{
+		}
+
+		public byte[] Blob { get { return blob; } set { blob = value; } }
+		public string BlobType { get { return blobType; } set { blobType = value; } }
 	}
 }

@@ -27,6 +27,8 @@ namespace Xamarin.InsightsCore
 		{
 		}
 
-		public Exception Exception { set { exception = value; } }
+		public Exception Exception { get { return exception; } set { exception = value; } }
+
+		public bool IsTerminating;
 	}
 }

@@ -10,6 +10,11 @@ namespace Xamarin.InsightsCore
 		/// </summary>
 		public TrackHandleReadyEventArgs (string uid, IDictionary<string, string> table)
 		{
+			Identifier = uid;
 		}
+
+		public readonly string Identifier;
 	}
+
+	delegate void TrackHandleReadyEvent(object source, TrackHandleReadyEventArgs args);
 }

@@ -89,6 +89,21 @@ namespace Xamarin.InsightsCore
 		string GenerateHash (string input);
 
 		void EmitInternalException (Exception exception, bool disableInsights = false);
+
+		event EventHandler<PortableUnhandledExceptionEventArgs> UnhandledException;
+		event EventHandler<PortableUnhandledExceptionEventArgs> InternalException;
+		event EventHandler<BackgroundedChangedEventArgs> BackgroundStateChange;
+		event EventHandler<EventArgs> Terminating;
+		event EventHandler<PortableCrashBlobEventArgs> NewCrashBlob;
+		event EventHandler<FuzzyNetworkChangeEventArgs> NetworkChanged;
+	}
+
+	/// <summary>
+	/// Raises unhandled exceptions in place of the app domain, for unit testing
+	/// </summary>
+	internal interface IMockUnhandledExceptionEventEmitter
+	{
+		event EventHandler<PortableUnhandledExceptionEventArgs> UnhandledException;
 	}
 
 	/// <summary>

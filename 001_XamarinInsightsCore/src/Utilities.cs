@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -15,6 +16,14 @@ namespace Xamarin.InsightsCore
 			{
 				waitHandle.WaitOne(milliseconds);
 			}
+		}
+
+		/// <summary>
+		/// Whether the exception is a Windows Runtime one (its type in a Windows namespace).
+		/// </summary>
+		public static bool IsWinRT(this Exception exception)
+		{
+			return exception.GetType().FullName.StartsWith("Windows.");
 		}
 	}
 }

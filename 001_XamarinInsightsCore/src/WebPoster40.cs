@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -57,6 +58,7 @@ namespace Xamarin.InsightsCore
 					{
 						try
 						{
+							ReadAndClose(request.EndGetResponse(innerResult));
 						} catch (Exception error)
 						{
 						}
@@ -90,6 +92,11 @@ namespace Xamarin.InsightsCore
 					{
 						request.BeginGetResponse(innerResult =>
 						{
+							try
+							{
+								ReadAndClose(request.EndGetResponse(innerResult));
+							} catch (Exception) {
+							}
 						}, null);
 					} catch (Exception error) {
 					}
@@ -100,6 +107,44 @@ namespace Xamarin.InsightsCore
 			catch(Exception e)
 			{
 			}
+		}
+
+		/// <summary>
+		/// Posts nothing to the ping address (the caller adds the api key) and reads the reply's
+		/// "Name: Value" lines; empty when the host does not answer.
+		/// </summary>
+		public IDictionary<string, string> TestPing(string host)
+		{
+			var reply = new Dictionary<string, string>();
+			try
+			{
+				var request = WebRequest.Create(host);
+				request.Method = "POST";
+				request.ContentLength = 0;
+
+				using (var response = request.GetResponse())
+				using (var reader = new StreamReader(response.GetResponseStream()))
+				{
+					for (var line = reader.ReadLine(); line != null; line = reader.ReadLine())
+					{
+						var colon = line.IndexOf(':');
+						if (colon > 0)
+							reply[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+
+			return reply;
+		}
+
+		static void ReadAndClose(WebResponse response)
+		{
+			using (var reader = new StreamReader(response.GetResponseStream()))
+				reader.ReadToEnd();
+			response.Close();
 		}
 
 		/// <summary>

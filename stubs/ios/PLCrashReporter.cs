@@ -12,7 +12,7 @@ namespace PLCrashReporter
 		/// <summary>Where a native crash report would be left; a test writes one here.</summary>
 		public static string ReportPath
 		{
-			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PLCrashReporter", "live_report.plcrash"); }
+			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PLCrashReporter", "live_report.plcrash"); }
 		}
 
 		public bool EnableCrashReporter()

@@ -6,5 +6,10 @@ namespace Xamarin.InsightsCore.Json
 	internal class DeviceInfo: Envelope
 	{
 		public DeviceInfoData DeviceInfoData;
+
+		public DeviceInfo(int apiRevision, string linkedIdentity)
+			: base(apiRevision, linkedIdentity)
+		{
+		}
 	}
 }

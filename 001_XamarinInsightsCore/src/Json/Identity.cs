@@ -9,5 +9,10 @@ namespace Xamarin.InsightsCore.Json
 	{
 		public IDictionary<string, string> Traits;
 		public string Identifier;
+
+		public Identity(int apiRevision, string linkedIdentity)
+			: base(apiRevision, linkedIdentity)
+		{
+		}
 	}
 }

@@ -9,5 +9,10 @@ namespace Xamarin.InsightsCore.Json
 	{
 		public IDictionary<string, string> Properties;
 		public string TrackId;
+
+		public Track(int apiRevision, string linkedIdentity)
+			: base(apiRevision, linkedIdentity)
+		{
+		}
 	}
 }

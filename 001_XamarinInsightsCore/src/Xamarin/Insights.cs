@@ -8,6 +8,13 @@ namespace Xamarin
 	public static class Insights
 	{
 		/// <summary>
+		/// Logs the platform's events as they come; read when the platform services are created.
+		/// </summary>
+		public static bool DebugMode { get; set; }
+
+		internal const string TAG = "XamarinInsights";
+
+		/// <summary>
 		/// Creates Core on first use. Setters called before Initialize apply to that same instance.
 		/// </summary>
 		public static void Initialize(string apiKey)
