@@ -28,6 +28,20 @@ namespace Backtalk
 		private Boolean hintsDisabled;
 		private static AppDelegate me = null;
 		private UIWindow window;
+		private static InAppPurchaseManager purchaseManager;
+
+		public static UITabBarController[] TBC;
+
+		public override bool FinishedLaunching(UIApplication app, NSDictionary options)
+		{
+			MySelf = this;
+			TBC = new[] { new UITabBarController(), new UITabBarController(), new UITabBarController(), new UITabBarController() };
+			purchaseManager = purchaseManager ?? new InAppPurchaseManager();
+			window = new UIWindow(UIScreen.MainScreen.Bounds);
+			window.MakeKeyAndVisible();
+			window.RootViewController = new UINavigationController(new BacktalkViewController { TabBarController = new UITabBarController() });
+			return true;
+		}
 		
 		/// <summary>
 		/// Who is responsible for FullScreen ads?

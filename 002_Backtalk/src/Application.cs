@@ -17,6 +17,8 @@ namespace Backtalk
 		// This is the main entry point of the application.
 		static void Main(string[] args)
 		{
+			Insights.Initialize("9f3c2b7a41d84e0c8b5a6d2e1f0c7b39");
+			UIApplication.Main(args, null, "AppDelegate");
 		}
 	}
 }

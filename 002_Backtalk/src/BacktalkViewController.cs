@@ -50,8 +50,17 @@ namespace Backtalk
 			}
 		}
 
+		public float ControlSize { get; set; } = 44;
+
+		public float SSensitivity { get; set; }
+
+		public UITabBarController TabBarController { get; set; }
+
+		static UITabBarController[] TBC { get { return AppDelegate.TBC; } }
+
 		private void SetState(int state)
 		{			
+			Backtalkator.curState = state;
 			switch (state)
 			{
 				case Ex.STATE_RECORD:				
@@ -115,6 +124,29 @@ namespace Backtalk
 		}
 
 		private void ShareStats(Foundation.NSString s, bool b, Foundation.NSExtensionItem[] ext, Foundation.NSError err) { ShareCompletion(); }
+
+		private void StartRecording() { Backtalkator.StartRecording(); }
+
+		private void IdleStats() { stats.Alpha = .05f; }
+
+		/// <summary>
+		/// A count above zero (the KILL ALL action) deletes every recording first.
+		/// </summary>
+		private void PopVC(NSObject sender, int count)
+		{
+			if (count > 0)
+				DeleteAllBacktalks();
+			SetState(Ex.STATE_BUTTON);
+			IdleStats();
+			TabBarController.TabBar.Alpha = 1;
+		}
+
+		private void PerchAndPop() { PopVC(null, 0); }
+
+		private void RemoveAdImagePopUp()
+		{
+			NavigationController.PresentViewController(new NonConsumableViewController { nav = NavigationController, parent = this }, true, null);
+		}
 
 		private void RecordingStats() { BeginInvokeOnMainThread(() => { stats.Text = Backtalkator.CurInt(); stats.Alpha = .5f; }); }
 
@@ -224,6 +256,7 @@ namespace Backtalk
 
 		private void StopRecording()
 		{
+			Backtalkator.StopRecording();
 			BeginInvokeOnMainThread(progressBar.Layer.RemoveAllAnimations);
 			Invoke("ShowBottomMenu", 0, Backtalkator.curDelay);
 		}

@@ -41,6 +41,14 @@ namespace Backtalk
 			}
 		}
 	
+		/// <summary>
+		/// The text's box at the font's size, about six tenths of the size a character.
+		/// </summary>
+		static CGRect StringRectForSize(string text, UIFont font)
+		{
+			return new CGRect(0, 0, text.Length * font.PointSize * .6, font.PointSize * 1.2);
+		}
+
 		void CalculateSize()
 		{
 			var rect = StringRectForSize(Text, this.Font);

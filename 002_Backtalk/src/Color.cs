@@ -17,5 +17,12 @@ namespace Backtalk
 		public double R;
 		public double G;
 		public double B;
+
+		public Color(double r, double g, double b)
+		{
+			R = r;
+			G = g;
+			B = b;
+		}
 	}
 }

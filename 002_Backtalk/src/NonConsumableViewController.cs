@@ -51,7 +51,7 @@ namespace Backtalk
 			{
 			}));
 
-			BacktalkatoriOS.FindProduct();
+			Backtalkator.FindProduct();
 		}
 		
 		public override void TouchesBegan (NSSet touches, UIEvent evt)
@@ -74,10 +74,10 @@ namespace Backtalk
 				}
 				else
 				{
-					BacktalkatoriOS.RestorePurchase();
+					Backtalkator.RestorePurchase();
 
 					//If you have restored your purchase
-					if ( NSUserDefaults.StandardUserDefaults.BoolForKey(BacktalkatorJam.Defaults.RemoveAds) == true)
+					if ( NSUserDefaults.StandardUserDefaults.BoolForKey(Backtalkator.REMOVE_ADS) == true)
 					{
 						UIAlertView alert = new UIAlertView ("Backtalk","You had already bought the in-app purchase once, it's now permanently activated in Backtalk!\nThe premious can only be restored once per purchase!",null,"OK",null);
 						alert.Show ();
@@ -85,6 +85,7 @@ namespace Backtalk
 				}
 			};
 			restoreButton.TranslatesAutoresizingMaskIntoConstraints = true;
+			buyButton.TouchUpInside += (object sender, EventArgs e) => ProductManager.Purchase(Backtalkator.REMOVE_ADS_PRODUCT);
 		}
 
 		private void UpdateButtons()

@@ -17,10 +17,13 @@ namespace Backtalk
 		
 		public static void Purchase(string productId)
 		{
+			SKPaymentQueue.DefaultQueue.AddPayment(SKPayment.CreateFrom(productId));
 		}
 	
 		public static void ApplyRemoveAds()
 		{
+			Backtalkator.defs.SetBool(true, Backtalkator.REMOVE_ADS);
+			NSNotificationCenter.DefaultCenter.PostNotificationName(NonConsumableViewController.buyProductNotificationSuccess, null);
 		}
 	}
 }

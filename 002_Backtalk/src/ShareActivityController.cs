@@ -5,6 +5,8 @@ namespace Backtalk
 {
 	public partial class ShareActivityController : UIActivityViewController 
 	{
+		BacktalkViewController btk;
+
 		/// <summary>
 		/// Assigning a parent runs its share cleanup at once, before the sheet is shown.
 		/// </summary>

@@ -58,6 +58,23 @@ namespace Backtalk
 			get{ return viewController;}
 			set{ viewController = value;}
 		}
+
+		public bool ShowFullscreen()
+		{
+			sdk.PlayAd(viewController);
+			return true;
+		}
+
+		// The video network has no banners.
+		public bool ShowBanner()
+		{
+			return false;
+		}
+
+		public bool HideBanner()
+		{
+			return false;
+		}
 	}
 	
 	public class MyVungleSDKDelegate : VungleSDKDelegate

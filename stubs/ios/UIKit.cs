@@ -106,6 +106,8 @@ namespace UIKit
 		{
 			if (Superview == null)
 				return;
+			if (AccessibilityIdentifier != null)
+				Console.WriteLine("[removed " + AccessibilityIdentifier + "]");
 			Superview.subviews.Remove(this);
 			Superview = null;
 		}
@@ -168,7 +170,7 @@ namespace UIKit
 			titles.TryGetValue(state, out var old);
 			titles[state] = title;
 			if (state == UIControlState.Normal && old != title)
-				Console.WriteLine("[button " + Label + "] " + title);
+				Console.WriteLine("[button" + (AccessibilityIdentifier == null ? "" : " " + AccessibilityIdentifier) + "] " + title);
 		}
 
 		public string Title(UIControlState state) { return titles.TryGetValue(state, out var t) ? t : null; }
@@ -189,7 +191,7 @@ namespace UIKit
 			set
 			{
 				if (value != text && !string.IsNullOrEmpty(value))
-					Console.WriteLine("[label " + Label + "] " + value);
+					Console.WriteLine("[label" + (AccessibilityIdentifier == null ? "" : " " + AccessibilityIdentifier) + "] " + value);
 				text = value;
 			}
 		}
@@ -452,7 +454,7 @@ namespace UIKit
 			set
 			{
 				root = value;
-				Console.WriteLine("[screen] " + value.GetType().Name);
+				Console.WriteLine("[screen] " + ((value as UINavigationController)?.TopViewController ?? value).GetType().Name);
 				value.Appear();
 			}
 		}
