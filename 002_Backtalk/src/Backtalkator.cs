@@ -67,7 +67,7 @@ namespace Backtalk
 		{
 			get
 			{
-				var documents = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Documents");
+				var documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify);
 				Directory.CreateDirectory(documents);
 				return documents;
 			}

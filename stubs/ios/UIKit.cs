@@ -556,6 +556,7 @@ namespace UIKit
 						}
 						else
 							Touch(words);
+						MainLoop.RunPending();
 					});
 				}
 			}
