@@ -70,8 +70,14 @@ namespace StoreKit
 		static readonly HashSet<string> bought = new HashSet<string>();
 		readonly List<SKPaymentTransactionObserver> observers = new List<SKPaymentTransactionObserver>();
 
-		/// <summary>For tests only: the store now answers that this product was paid for.</summary>
-		public static void MarkBoughtForTest(string productIdentifier) { bought.Add(productIdentifier); }
+		/// <summary>For tests only: the store now answers that this product was paid for, or not.</summary>
+		public static void MarkBoughtForTest(string productIdentifier, bool paid)
+		{
+			if (paid)
+				bought.Add(productIdentifier);
+			else
+				bought.Remove(productIdentifier);
+		}
 
 		public static bool CanMakePayments { get { return true; } }
 
