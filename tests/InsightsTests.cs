@@ -263,16 +263,15 @@ public class InsightsTests
 	}
 
 	[Fact]
-	public void Lifecycle_TracksAppStatesAndWritesTheJournal()
+	public void Lifecycle_TracksAppStatesWritesTheJournalAndPostsAtTerminate()
 	{
 		poster.Pong = false;
 		Start();
 		Post(UIApplication.DidEnterBackgroundNotification);
 		Assert.Single(Journals());
+		poster.Pong = true;
 		Post(UIApplication.WillEnterForegroundNotification);
 		Post(UIApplication.WillTerminateNotification);
-		poster.Pong = true;
-		Communicate();
 
 		var states = At("track").Where(j => j.Contains("\"trackId\":\"X-App-State\"")).ToArray();
 		Assert.Contains(states, j => j.Contains("{\"Status\":\"Background\"}"));

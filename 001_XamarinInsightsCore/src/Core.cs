@@ -329,13 +329,14 @@ namespace Xamarin.InsightsCore
 		}
 
 		/// <summary>
-		/// Also writes the device info hash now: the process may end before its delayed write.
+		/// Also writes the device info hash and communicates now: the process is about to end.
 		/// </summary>
 		void OnTerminating()
 		{
 			ShutdownRequested = true;
 			TrackAppState(Resources.TrackStrings.AppTerminated);
 			cachedDeviceInfo.Flush();
+			WebApi.CommunicateBeforeExit();
 		}
 
 		void TrackAppState(string status)
@@ -391,6 +392,8 @@ namespace Xamarin.InsightsCore
 			try
 			{
 				WebApi.SubmitExceptionAndSave(portableUnhandledExceptionEventArgs.Exception, ReportSeverity.Error);
+				// Saved first: the process dies after this handler.
+				WebApi.CommunicateBeforeExit();
 			}
 			catch (Exception)
 			{

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 using Xamarin.InsightsCore.Json;
@@ -28,7 +29,8 @@ namespace Xamarin.InsightsCore
 		readonly string apiHost, apiKey;
 		readonly IWebPoster clientPoster;
 		public Journal Journal;
-		bool communicationQueued, flushingOldJournals;
+		bool communicationQueued;
+		volatile bool flushingOldJournals;
 		bool isProcessing;
 		readonly object myLock = new object();
 		public readonly NetworkAvailability networkAvailability;
@@ -221,6 +223,17 @@ namespace Xamarin.InsightsCore
 				clientPoster.WebPostBlob(apiHost, apiKey, blob);
 
 			JournalManager.DeleteJournal(journal.JournalName);
+		}
+
+		/// <summary>
+		/// Communicates at once and waits (a few seconds at most) until the posts, old journals
+		/// included, are answered: the process is about to end.
+		/// </summary>
+		internal void CommunicateBeforeExit()
+		{
+			AttemptCommunication();
+			SpinWait.SpinUntil(() => !flushingOldJournals, 5000);
+			WebPoster40.WaitForPosts(5000);
 		}
 
 		void CommunicateInBackground()

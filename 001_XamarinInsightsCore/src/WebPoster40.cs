@@ -16,10 +16,21 @@ namespace Xamarin.InsightsCore
 {
 	internal partial class WebPoster40 : IWebPoster
 	{
+		static int postsInFlight;
+
+		/// <summary>
+		/// Waits until the blobs posted so far are answered, for at most the given time.
+		/// </summary>
+		internal static bool WaitForPosts(int milliseconds)
+		{
+			return SpinWait.SpinUntil(() => Volatile.Read(ref postsInFlight) == 0, milliseconds);
+		}
+
 		public void WebPostBlob(string host, string apiKey, ApiBlob blob)
 		{
 			try
 			{
+				Interlocked.Increment(ref postsInFlight);
 				// The endpoint is resolved against the host URI, so a leading slash in it replaces
 				// the host's path.
 				var endpointUri = new Uri(new Uri(host), blob.Endpoint);
@@ -62,6 +73,10 @@ namespace Xamarin.InsightsCore
 						} catch (Exception error)
 						{
 						}
+						finally
+						{
+							Interlocked.Decrement(ref postsInFlight);
+						}
 
 					}, null);
 
@@ -69,6 +84,7 @@ namespace Xamarin.InsightsCore
 			}
 			catch(Exception e)
 			{
+				Interlocked.Decrement(ref postsInFlight);
 			}
 		}
 
