@@ -29,8 +29,7 @@ namespace Xamarin.InsightsCore
 		readonly string apiHost, apiKey;
 		readonly IWebPoster clientPoster;
 		public Journal Journal;
-		bool communicationQueued;
-		volatile bool flushingOldJournals;
+		bool communicationQueued, flushingOldJournals;
 		bool isProcessing;
 		readonly object myLock = new object();
 		public readonly NetworkAvailability networkAvailability;
