@@ -1,7 +1,8 @@
 // Example of the analytics part's public calls. Start the collector, then run with
 // INSIGHTS_HOST=http://127.0.0.1:5080/api/ dotnet run --project example
 using System;
-using System.Threading;
+using Foundation;
+using UIKit;
 using Xamarin;
 
 static class Program
@@ -22,8 +23,9 @@ static class Program
 		}
 		Insights.Report(new TimeoutException("with a pair"), "attempt", "3");
 
-		// Posting runs in the background a second after the calls; wait for it.
-		Thread.Sleep(4000);
-		Console.WriteLine("reported");
+		// Posting runs in the background a second after the calls. An app ends with the
+		// will-terminate notification: Insights then posts what is left and waits for the answers.
+		NSNotificationCenter.DefaultCenter.PostNotificationName(UIApplication.WillTerminateNotification, null);
+		Console.WriteLine("posted");
 	}
 }
