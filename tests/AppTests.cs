@@ -21,10 +21,13 @@ namespace Tests
 
 		public AppTests()
 		{
-			if (Directory.Exists(Home))
-				Directory.Delete(Home, true);
 			Directory.CreateDirectory(Home);
 			Environment.SetEnvironmentVariable("HOME", Home);
+			// Only the app's own files: the analytics part may still be writing its journals.
+			var documents = Path.Combine(Home, "Documents");
+			if (Directory.Exists(documents))
+				Directory.Delete(documents, true);
+			File.Delete(Path.Combine(Home, ".backtalk-defaults"));
 			// A closed local port: nothing the analytics part posts leaves this machine.
 			Environment.SetEnvironmentVariable("INSIGHTS_HOST", "http://127.0.0.1:9/api/");
 			SKPaymentQueue.MarkBoughtForTest(Backtalkator.REMOVE_ADS_PRODUCT, false);

@@ -15,6 +15,7 @@ namespace Xamarin.InsightsCore
 		private string cache;
 		readonly string id;
 		volatile bool flushQueued;
+		static readonly object diskLock = new object();
 
 		public readonly bool DoNotHash;
 
@@ -78,13 +79,19 @@ namespace Xamarin.InsightsCore
 		}
 
 
+		/// <summary>
+		/// One write at a time: the queued flush and Flush may meet on the same file.
+		/// </summary>
 		void SaveToDisk(Task task)
 		{
 			flushQueued = false;
 			if (hash == null)
 				return;
-			using (var writer = new StreamWriter(Device.PlatformServices.GetFileWriteStreamBlocking(id)))
-				writer.Write(hash);
+			lock (diskLock)
+			{
+				using (var writer = new StreamWriter(Device.PlatformServices.GetFileWriteStreamBlocking(id)))
+					writer.Write(hash);
+			}
 			FlushedToDisk?.Invoke(this);
 		}
 	}
