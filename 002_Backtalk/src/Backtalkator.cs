@@ -173,7 +173,6 @@ namespace Backtalk
 			var clips = ReadJsonFile().Clips;
 			if (row < 0 || row >= clips.Count)
 				return;
-			StopPlayer();
 			File.Copy(clips[row], REPLY_FILE, true);
 			player.Play();
 			curState = Ex.STATE_PLAY;

@@ -27,7 +27,6 @@ namespace AVFoundation
 		const int SampleRate = 8000;
 		readonly Stopwatch clock = new Stopwatch();
 		public NSUrl Url { get; private set; }
-		public bool Recording { get { return clock.IsRunning; } }
 
 		public static AVAudioRecorder Create(NSUrl url, NSDictionary settings, out NSError error)
 		{

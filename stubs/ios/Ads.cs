@@ -17,8 +17,6 @@ namespace Vungle
 	public class VungleSDK : NSObject
 	{
 		static string appId;
-		public static readonly VungleSDK SharedSDK = new VungleSDK();
-		public VungleSDKDelegate Delegate { get; set; }
 
 		public static void Init(string applicationId) { appId = applicationId; }
 
@@ -28,11 +26,7 @@ namespace Vungle
 			Console.WriteLine("[ad] Vungle video ad" + (appId == null ? " (SDK not started)" : ""));
 		}
 
-		public void PlayAd(UIViewController controller)
-		{
-			Delegate?.VungleSDKwillShowAd();
-			PlayAd();
-		}
+		public void PlayAd(UIViewController controller) { PlayAd(); }
 	}
 }
 

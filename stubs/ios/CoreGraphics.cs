@@ -33,7 +33,6 @@ namespace CoreGraphics
 
 		public static CGAffineTransform MakeIdentity() { return new CGAffineTransform { xx = 1, yy = 1 }; }
 		public static CGAffineTransform MakeTranslation(double tx, double ty) { return new CGAffineTransform { xx = 1, yy = 1, x0 = tx, y0 = ty }; }
-		public static CGAffineTransform MakeScale(double sx, double sy) { return new CGAffineTransform { xx = sx, yy = sy }; }
 		public static CGAffineTransform MakeRotation(double angle)
 		{
 			return new CGAffineTransform { xx = Math.Cos(angle), yx = Math.Sin(angle), xy = -Math.Sin(angle), yy = Math.Cos(angle) };

@@ -201,8 +201,6 @@ namespace Foundation
 		}
 
 		public void SetBool(bool value, string key) { SetString(value ? "true" : "false", key); }
-
-		public bool Synchronize() { return true; }
 	}
 
 	public class NSBundle : NSObject
@@ -242,8 +240,6 @@ namespace Foundation
 	public class NSDateComponents : NSObject
 	{
 		public int Day;
-		public int Month;
-		public int Year;
 	}
 
 	public class NSCalendar : NSObject
@@ -253,14 +249,13 @@ namespace Foundation
 		public NSDateComponents ComponentsInTimeZone(NSTimeZone zone, NSDate date)
 		{
 			var local = TimeZoneInfo.ConvertTime(date.Value, zone.Zone);
-			return new NSDateComponents { Day = local.Day, Month = local.Month, Year = local.Year };
+			return new NSDateComponents { Day = local.Day };
 		}
 	}
 
 	public class NSFileSystemAttributes
 	{
 		public ulong FreeSize;
-		public ulong Size;
 	}
 
 	public class NSFileManager : NSObject
@@ -271,7 +266,7 @@ namespace Foundation
 		public NSFileSystemAttributes GetFileSystemAttributes(string path)
 		{
 			var drive = new DriveInfo(Path.GetFullPath(path ?? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)));
-			return new NSFileSystemAttributes { FreeSize = (ulong)drive.AvailableFreeSpace, Size = (ulong)drive.TotalSize };
+			return new NSFileSystemAttributes { FreeSize = (ulong)drive.AvailableFreeSpace };
 		}
 	}
 }

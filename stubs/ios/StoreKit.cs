@@ -13,14 +13,12 @@ namespace StoreKit
 	public class SKProduct : NSObject
 	{
 		public string ProductIdentifier { get; internal set; }
-		public string LocalizedTitle { get; internal set; }
 		public string LocalizedDescription { get; internal set; }
 	}
 
 	public class SKProductsResponse : NSObject
 	{
 		public SKProduct[] Products { get; internal set; }
-		public string[] InvalidProducts { get; internal set; }
 	}
 
 	public class SKProductsRequestResponseEventArgs : EventArgs
@@ -38,8 +36,8 @@ namespace StoreKit
 
 		public void Start()
 		{
-			var products = identifiers.Select(id => new SKProduct { ProductIdentifier = id, LocalizedTitle = id, LocalizedDescription = "Product " + id }).ToArray();
-			MainLoop.Post(() => ReceivedResponse?.Invoke(this, new SKProductsRequestResponseEventArgs { Response = new SKProductsResponse { Products = products, InvalidProducts = new string[0] } }));
+			var products = identifiers.Select(id => new SKProduct { ProductIdentifier = id, LocalizedDescription = "Product " + id }).ToArray();
+			MainLoop.Post(() => ReceivedResponse?.Invoke(this, new SKProductsRequestResponseEventArgs { Response = new SKProductsResponse { Products = products } }));
 		}
 	}
 
@@ -54,7 +52,6 @@ namespace StoreKit
 		public SKPayment Payment { get; internal set; }
 		public SKPaymentTransactionState TransactionState { get; internal set; }
 		public SKPaymentTransaction OriginalTransaction { get; internal set; }
-		public NSError Error { get; internal set; }
 	}
 
 	public abstract class SKPaymentTransactionObserver : NSObject
@@ -79,8 +76,6 @@ namespace StoreKit
 				bought.Remove(productIdentifier);
 		}
 
-		public static bool CanMakePayments { get { return true; } }
-
 		public void AddTransactionObserver(SKPaymentTransactionObserver observer) { observers.Add(observer); }
 
 		public void RemoveTransactionObserver(SKPaymentTransactionObserver observer) { observers.Remove(observer); }
@@ -98,8 +93,7 @@ namespace StoreKit
 			{
 				Update(new SKPaymentTransaction { Payment = payment, TransactionState = SKPaymentTransactionState.Purchasing });
 				Console.WriteLine("[store] payment for " + payment.ProductIdentifier + ": " + (paid ? "purchased" : "failed (unpaid)"));
-				Update(new SKPaymentTransaction { Payment = payment, TransactionState = paid ? SKPaymentTransactionState.Purchased : SKPaymentTransactionState.Failed,
-					Error = paid ? null : new NSError { LocalizedDescription = "Payment not completed" } });
+				Update(new SKPaymentTransaction { Payment = payment, TransactionState = paid ? SKPaymentTransactionState.Purchased : SKPaymentTransactionState.Failed });
 			});
 		}
 

@@ -43,7 +43,6 @@ namespace UIKit
 	{
 		public CGColor CGColor;
 		UIColor(double r, double g, double b, double a) { CGColor = new CGColor { R = r, G = g, B = b, A = a }; }
-		public static UIColor FromRGBA(double r, double g, double b, double a) { return new UIColor(r, g, b, a); }
 		public static UIColor Black { get { return new UIColor(0, 0, 0, 1); } }
 		public static UIColor White { get { return new UIColor(1, 1, 1, 1); } }
 		public static UIColor Clear { get { return new UIColor(0, 0, 0, 0); } }
@@ -132,7 +131,8 @@ namespace UIKit
 			completion?.Invoke();
 		}
 
-		internal string Label { get { return AccessibilityIdentifier ?? GetType().Name; } }
+		/// <summary>How the view is named in what is printed, e.g. "[button buyButton]".</summary>
+		internal string Tag(string kind) { return "[" + kind + (AccessibilityIdentifier == null ? "" : " " + AccessibilityIdentifier) + "]"; }
 	}
 
 	public class UIControl : UIView
@@ -149,7 +149,7 @@ namespace UIKit
 		{
 			if (!Enabled)
 			{
-				Console.WriteLine("[" + Label + " is disabled]");
+				Console.WriteLine(Tag("disabled"));
 				return;
 			}
 			TouchDown?.Invoke(this, EventArgs.Empty);
@@ -170,10 +170,8 @@ namespace UIKit
 			titles.TryGetValue(state, out var old);
 			titles[state] = title;
 			if (state == UIControlState.Normal && old != title)
-				Console.WriteLine("[button" + (AccessibilityIdentifier == null ? "" : " " + AccessibilityIdentifier) + "] " + title);
+				Console.WriteLine(Tag("button") + " " + title);
 		}
-
-		public string Title(UIControlState state) { return titles.TryGetValue(state, out var t) ? t : null; }
 
 		public void SetTitleColor(UIColor color, UIControlState state) { }
 
@@ -191,7 +189,7 @@ namespace UIKit
 			set
 			{
 				if (value != text && !string.IsNullOrEmpty(value))
-					Console.WriteLine("[label" + (AccessibilityIdentifier == null ? "" : " " + AccessibilityIdentifier) + "] " + value);
+					Console.WriteLine(Tag("label") + " " + value);
 				text = value;
 			}
 		}
@@ -223,11 +221,7 @@ namespace UIKit
 		public UINavigationController NavigationController { get; internal set; }
 		public UIViewController PresentedViewController { get; private set; }
 		public UIViewController PresentingViewController { get; private set; }
-		public UIViewController ParentViewController { get; internal set; }
 		public UINavigationItem NavigationItem { get; } = new UINavigationItem();
-
-		public UIViewController() { }
-		public UIViewController(IntPtr handle) { }
 
 		public bool IsViewLoaded { get { return view != null; } }
 
@@ -310,7 +304,8 @@ namespace UIKit
 			completion?.Invoke();
 		}
 
-		public void RemoveFromParentViewController() { ParentViewController = null; }
+		/// <summary>No controller here is a child of another.</summary>
+		public void RemoveFromParentViewController() { }
 	}
 
 	public class UIStoryboardSegue : NSObject
@@ -445,7 +440,6 @@ namespace UIKit
 	{
 		UIViewController root;
 
-		public UIWindow() { }
 		public UIWindow(CGRect frame) { Frame = frame; }
 
 		public UIViewController RootViewController
