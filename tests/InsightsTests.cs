@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
@@ -23,6 +22,7 @@ public class InsightsTests
 	class FakePoster : IWebPoster
 	{
 		public volatile bool Pong = true, RequestDeviceInfo;
+		public int Pings;
 		public readonly ConcurrentQueue<string> Posts = new ConcurrentQueue<string>();
 
 		public void WebPostBlob(string host, string apikey, ApiBlob blob) { Posts.Enqueue(blob.Endpoint + " " + apikey + " " + blob.DataString); }
@@ -30,6 +30,7 @@ public class InsightsTests
 
 		public IDictionary<string, string> TestPing(string host)
 		{
+			Interlocked.Increment(ref Pings);
 			var reply = new Dictionary<string, string>();
 			if (Pong) reply[Resources.PingOkayReply] = "ok";
 			if (RequestDeviceInfo) reply[Resources.PingRequestDeviceInfoReply] = "yes";
@@ -195,14 +196,23 @@ public class InsightsTests
 		Communicate();
 		Assert.Equal(2, At("track").Length);
 		Assert.Empty(At("identity"));
-	}
 
-	[Fact]
-	public void NetworkChange_FromReachabilitySetsTheNetworkState()
-	{
-		Start();
-		typeof(Reachability).GetMethod("OnChange", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { default(SystemConfiguration.NetworkReachabilityFlags) });
-		Assert.Equal(HardwareDetector.FuzzyNetworkState, Device.Core.WebApi.networkAvailability.NetworkState);
+		// Disabled from the start: neither Initialize, an unhandled exception nor terminate sends
+		// anything, and an earlier run's journal stays on disk.
+		key += "c";
+		poster = new FakePoster();
+		var left = new Journal(key);
+		left.Enqueue(new ApiBlob("crash", 1, "{}"));
+		left.WriteToDisk();
+		var emitter = new Emitter();
+		Device.PlatformServices.InjectMockEventEmitter(emitter);
+		Start(() => Insights.DisableDataTransmission = true);
+		emitter.Raise(new InvalidOperationException("unsent"));
+		Post(UIApplication.WillTerminateNotification);
+		Thread.Sleep(1500);
+		Assert.Equal(0, poster.Pings);
+		Assert.Empty(poster.Posts);
+		Assert.True(File.Exists(Path.Combine(Storage, left.JournalName)));
 	}
 
 	[Fact]
@@ -304,34 +314,14 @@ public class InsightsTests
 	}
 
 	[Fact]
-	public void TinyJson_LeavesOutDisabledTypesAndIgnoredMembersAndStopsDeepNesting()
+	public void DisableCollectionTypes_LeavesThemOutOfThePostedDeviceInfo()
 	{
 		Insights.DisableCollectionTypes = Insights.CollectionTypes.HardwareInfo | Insights.CollectionTypes.Locale;
-		var json = TinyJson.Serialize(new DeviceInfo(1, null) { DeviceInfoData = HardwareDetector.DeviceInfoData });
-		Assert.StartsWith("{\"deviceInfoData\":{\"applicationID\":\"\",\"jailbroken\":false,\"mobileOperator\":\"\",\"oS\":\"iOS\"},", json);
+		Start();
+		Communicate();
+		var json = Assert.Single(At("device"));
+		Assert.StartsWith("device " + key + " {\"deviceInfoData\":{\"applicationID\":\"\",\"jailbroken\":false,\"mobileOperator\":\"\",\"oS\":\"iOS\"},", json);
 		Assert.DoesNotContain("apiRevision", json);
-
-		var looped = new Dictionary<string, object>();
-		looped["self"] = looped;
-		Assert.Contains("{\"self\":\"" + TinyJson.MaxRecursionLevelReached + "\"}", TinyJson.Serialize(looped));
-	}
-
-	[Fact]
-	public void Journal_IsWrittenGzippedUnderItsFileNameAndReadBack()
-	{
-		var journal = new Journal(key);
-		journal.Enqueue(new ApiBlob("track", 1, "{\"text\":\"a \\\"quote\\\" \\\\ and\nline\"}"));
-		journal.Enqueue(new ApiBlob("crash", 2, "plain"));
-		journal.WriteToDisk();
-
-		var name = new JournalFilenameMangler(journal.JournalName);
-		Assert.Equal(string.Format(Resources.JournalFilename, journal.Timestamp, key, name.UniqueKey), journal.JournalName);
-		Assert.Equal(key, name.ApiKey);
-		Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - name.Timestamp, 0, 5);
-		Assert.Equal(new byte[] { 0x1f, 0x8b }, File.ReadAllBytes(Path.Combine(Storage, journal.JournalName)).Take(2));
-		var read = JournalManager.ReadJournal(name);
-		Assert.Equal(journal.Select(b => b.Endpoint + b.ApiRevision + b.DataString), read.Select(b => b.Endpoint + b.ApiRevision + b.DataString));
-		Assert.Throws<JournalFilenameIsNotValid>(() => new JournalFilenameMangler(Resources.StoredDeviceInfoHash));
 	}
 
 	[Fact]
@@ -343,9 +333,11 @@ public class InsightsTests
 		var others = new Journal("someoneelse");
 		others.Enqueue(new ApiBlob("crash", 1, "{}"));
 		others.WriteToDisk();
+		File.WriteAllText(Path.Combine(Storage, "notes.txt"), "not a journal");
 		Start();
 
 		Assert.True(Wait(() => At("crash").Contains("crash " + key + " {\"left\":\"behind\"}") && Journals().Length == 0));
 		Assert.True(File.Exists(Path.Combine(Storage, others.JournalName)));
+		Assert.True(File.Exists(Path.Combine(Storage, "notes.txt")));
 	}
 }

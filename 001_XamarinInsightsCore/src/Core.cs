@@ -147,7 +147,8 @@ namespace Xamarin.InsightsCore
 			platformServices.Ready();
 			DeviceInfoCheck();
 			// Posts what earlier runs left behind.
-			WebApi.QueueCommunication();
+			if (!disableDataCommunication)
+				WebApi.QueueCommunication();
 		}
 
 		void OnNetworkChanged(object sender, FuzzyNetworkChangeEventArgs fuzzyNetworkChangeEventArgs)
@@ -329,14 +330,16 @@ namespace Xamarin.InsightsCore
 		}
 
 		/// <summary>
-		/// Also writes the device info hash and communicates now: the process is about to end.
+		/// Also writes the device info hash and, unless transmission is disabled, communicates now:
+		/// the process is about to end.
 		/// </summary>
 		void OnTerminating()
 		{
 			ShutdownRequested = true;
 			TrackAppState(Resources.TrackStrings.AppTerminated);
 			cachedDeviceInfo.Flush();
-			WebApi.CommunicateBeforeExit();
+			if (!disableDataCommunication)
+				WebApi.CommunicateBeforeExit();
 		}
 
 		void TrackAppState(string status)
@@ -393,7 +396,8 @@ namespace Xamarin.InsightsCore
 			{
 				WebApi.SubmitExceptionAndSave(portableUnhandledExceptionEventArgs.Exception, ReportSeverity.Error);
 				// Saved first: the process dies after this handler.
-				WebApi.CommunicateBeforeExit();
+				if (!disableDataCommunication)
+					WebApi.CommunicateBeforeExit();
 			}
 			catch (Exception)
 			{
