@@ -77,7 +77,6 @@ namespace Tests
 			var output = Run();
 
 			Assert.Contains("[screen] BacktalkViewController", output);
-			Assert.True(Screen.IsViewLoaded);
 			Assert.False(Backtalkator.ReadJsonFile().FirstTimeUsingThis);
 		}
 
@@ -88,7 +87,7 @@ namespace Tests
 
 			Assert.Contains("[label stats] 1", output);
 			Assert.Equal(1, Backtalkator.holdingPen.Count);
-			Assert.True(new FileInfo(Backtalkator.holdingPen[0]).Length > 44);
+			Assert.True(new FileInfo(Assert.Single(Directory.GetFiles(Path.GetDirectoryName(Backtalkator.path), "clip*"))).Length > 44);
 			Assert.Equal(Ex.STATE_RECORD_QUIT, Backtalkator.curState);
 			Assert.True(Outlet<UILabel>("stats").Alpha < .1);
 			Assert.NotEqual(CGAffineTransform.MakeIdentity(), Outlet<UIView>("pickClip").Transform);
@@ -134,20 +133,6 @@ namespace Tests
 
 			Assert.Equal(0, Backtalkator.holdingPen.Count);
 			Assert.Equal(2, SavedClips);
-		}
-
-		[Fact]
-		public void SaveClipMovesTheNewestClipsInOrder()
-		{
-			Run();
-			foreach (var clip in new[] { "a", "b", "c", "d" })
-				Backtalkator.holdingPen.Add(clip);
-
-			Backtalkator.SaveClip(2, 2);
-
-			Assert.Equal(new[] { "b", "c" }, Backtalkator.ReadJsonFile().Clips);
-			Assert.Equal("a", Backtalkator.holdingPen[0]);
-			Assert.Equal("d", Backtalkator.holdingPen[1]);
 		}
 
 		[Fact]

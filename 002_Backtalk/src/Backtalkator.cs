@@ -30,8 +30,6 @@ namespace Backtalk
 
 		public int Count { get { return clips.Count; } }
 
-		public string this[int index] { get { return clips[index]; } }
-
 		public void Add(string clip) { clips.Add(clip); }
 
 		public List<string> Take(int start, int count)

@@ -42,7 +42,7 @@ namespace Backtalk
 		}
 	
 		/// <summary>
-		/// The text's box at the font's size, about six tenths of the size a character.
+		/// The text's box at the font's size: each character is about six tenths of the size wide.
 		/// </summary>
 		static CGRect StringRectForSize(string text, UIFont font)
 		{

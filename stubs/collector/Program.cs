@@ -3,22 +3,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Text;
 
 static class Program
 {
-	static readonly object printLock = new object();
 	static readonly HashSet<string> deviceKeys = new HashSet<string>();
-
-	static void Print(string text)
-	{
-		lock (printLock)
-		{
-			Console.WriteLine(text);
-		}
-	}
 
 	static int Main(string[] args)
 	{
@@ -28,13 +18,11 @@ static class Program
 			Console.Error.WriteLine("usage: collector PORT");
 			return 2;
 		}
-		Console.Out.Flush();
-		Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
 		string prefix = "http://127.0.0.1:" + port + "/";
 		HttpListener listener = new HttpListener();
 		listener.Prefixes.Add(prefix);
 		listener.Start();
-		Print("collector listening on " + prefix);
+		Console.WriteLine("collector listening on " + prefix);
 		while (true)
 		{
 			HttpListenerContext context = listener.GetContext();
@@ -44,7 +32,7 @@ static class Program
 			}
 			catch (Exception e)
 			{
-				Print("error: " + e.Message);
+				Console.WriteLine("error: " + e.Message);
 			}
 			finally
 			{
@@ -57,12 +45,6 @@ static class Program
 	{
 		HttpListenerRequest request = context.Request;
 		HttpListenerResponse response = context.Response;
-		if (request.HttpMethod != "POST")
-		{
-			response.StatusCode = 405;
-			Print(request.HttpMethod + " " + request.Url.AbsolutePath + " -> 405");
-			return;
-		}
 		string path = request.Url.AbsolutePath.TrimEnd('/');
 		string endpoint = path.Substring(path.LastIndexOf('/') + 1);
 		string api = request.QueryString["api"] ?? "";
@@ -74,7 +56,7 @@ static class Program
 			{
 				answer += "X-Request-DeviceInfo: yes\n";
 			}
-			Print("ping api=" + api + " -> " + answer.TrimEnd('\n').Replace("\n", ", "));
+			Console.WriteLine("ping api=" + api + " -> " + answer.TrimEnd('\n').Replace("\n", ", "));
 			byte[] bytes = Encoding.UTF8.GetBytes(answer);
 			response.StatusCode = 200;
 			response.ContentType = "text/plain";
@@ -82,17 +64,11 @@ static class Program
 			response.OutputStream.Write(bytes, 0, bytes.Length);
 			return;
 		}
-		bool gzip = (body.Length >= 2 && body[0] == 0x1f && body[1] == 0x8b)
-			|| string.Equals(request.Headers["Content-Encoding"], "gzip", StringComparison.OrdinalIgnoreCase);
-		if (gzip)
-		{
-			body = ReadAll(new GZipStream(new MemoryStream(body), CompressionMode.Decompress));
-		}
 		if (endpoint == "device")
 		{
 			deviceKeys.Add(api);
 		}
-		Print("post " + endpoint + " api=" + api + (gzip ? " (gzip)" : "") + "\n" + Encoding.UTF8.GetString(body));
+		Console.WriteLine("post " + endpoint + " api=" + api + "\n" + Encoding.UTF8.GetString(body));
 		response.StatusCode = 200;
 	}
 

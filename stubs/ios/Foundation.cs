@@ -52,7 +52,6 @@ namespace Foundation
 		public override bool Equals(object obj) { return obj is NSString s && s.value == value; }
 		public override int GetHashCode() { return value == null ? 0 : value.GetHashCode(); }
 		public static implicit operator string(NSString s) { return s?.value; }
-		public static explicit operator NSString(string s) { return new NSString(s); }
 	}
 
 	public class NSNumber : NSObject
@@ -74,15 +73,12 @@ namespace Foundation
 	public class NSIndexPath : NSObject
 	{
 		public int Row;
-		public int Section;
-		public static NSIndexPath FromRowSection(int row, int section) { return new NSIndexPath { Row = row, Section = section }; }
 	}
 
 	public class NSUrl : NSObject
 	{
 		public string Path;
 		public static NSUrl FromFilename(string path) { return new NSUrl { Path = path }; }
-		public override string ToString() { return Path; }
 	}
 
 	/// <summary>A property list: reads the plain XML plist format of a file on this machine.</summary>
@@ -129,7 +125,7 @@ namespace Foundation
 
 		readonly List<Observer> observers = new List<Observer>();
 
-		public NSObject AddObserver(NSString name, Action<NSNotification> handler, NSObject fromObject = null)
+		public NSObject AddObserver(NSString name, Action<NSNotification> handler)
 		{
 			var observer = new Observer { Name = name, Handler = handler };
 			lock (observers)
@@ -214,10 +210,8 @@ namespace Foundation
 			switch (key)
 			{
 				case "CFBundleName":
-				case "CFBundleDisplayName":
 					return new NSString(name.Name);
 				case "CFBundleShortVersionString":
-				case "CFBundleVersion":
 					return new NSString(name.Version.ToString());
 				default:
 					return null;

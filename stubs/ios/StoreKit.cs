@@ -8,11 +8,10 @@ using Foundation;
 
 namespace StoreKit
 {
-	public enum SKPaymentTransactionState { Purchasing, Purchased, Failed, Restored, Deferred }
+	public enum SKPaymentTransactionState { Purchasing, Purchased, Failed, Restored }
 
 	public class SKProduct : NSObject
 	{
-		public string ProductIdentifier { get; internal set; }
 		public string LocalizedDescription { get; internal set; }
 	}
 
@@ -36,7 +35,7 @@ namespace StoreKit
 
 		public void Start()
 		{
-			var products = identifiers.Select(id => new SKProduct { ProductIdentifier = id, LocalizedDescription = "Product " + id }).ToArray();
+			var products = identifiers.Select(id => new SKProduct { LocalizedDescription = "Product " + id }).ToArray();
 			MainLoop.Post(() => ReceivedResponse?.Invoke(this, new SKProductsRequestResponseEventArgs { Response = new SKProductsResponse { Products = products } }));
 		}
 	}

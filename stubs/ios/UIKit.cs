@@ -52,21 +52,18 @@ namespace UIKit
 	{
 		public double PointSize;
 		public static UIFont BoldSystemFontOfSize(double size) { return new UIFont { PointSize = size }; }
-		public static UIFont SystemFontOfSize(double size) { return new UIFont { PointSize = size }; }
 	}
 
 	/// <summary>An image file of the app's bundle (the program's folder); null when it isn't there.</summary>
 	public class UIImage : NSObject
 	{
-		public string Path;
-
 		public static UIImage FromFile(string name)
 		{
 			foreach (var candidate in new[] { name, name + ".png" })
 			{
 				var path = System.IO.Path.Combine(AppContext.BaseDirectory, candidate);
 				if (File.Exists(path))
-					return new UIImage { Path = path };
+					return new UIImage();
 			}
 			return null;
 		}
@@ -125,12 +122,6 @@ namespace UIKit
 		/// <summary>There is nothing to animate on this machine: the block runs at once.</summary>
 		public static void Animate(double duration, Action animation) { animation(); }
 
-		public static void Animate(double duration, Action animation, Action completion)
-		{
-			animation();
-			completion?.Invoke();
-		}
-
 		/// <summary>How the view is named in what is printed, e.g. "[button buyButton]".</summary>
 		internal string Tag(string kind) { return "[" + kind + (AccessibilityIdentifier == null ? "" : " " + AccessibilityIdentifier) + "]"; }
 	}
@@ -160,7 +151,6 @@ namespace UIKit
 	public class UIButton : UIControl
 	{
 		readonly Dictionary<UIControlState, string> titles = new Dictionary<UIControlState, string>();
-		readonly Dictionary<UIControlState, UIImage> images = new Dictionary<UIControlState, UIImage>();
 
 		public UIButton() { }
 		public UIButton(IntPtr handle) : base(handle) { }
@@ -175,13 +165,13 @@ namespace UIKit
 
 		public void SetTitleColor(UIColor color, UIControlState state) { }
 
-		public void SetImage(UIImage image, UIControlState state) { images[state] = image; }
+		public void SetImage(UIImage image, UIControlState state) { }
 	}
 
 	public class UILabel : UIView
 	{
 		string text;
-		public UIFont Font { get; set; } = UIFont.SystemFontOfSize(17);
+		public UIFont Font { get; set; }
 
 		public string Text
 		{
@@ -205,7 +195,7 @@ namespace UIKit
 	{
 		public event EventHandler<NSIndexPath> RowSelected;
 
-		internal void SelectRow(int row) { RowSelected?.Invoke(this, NSIndexPath.FromRowSection(row, 0)); }
+		internal void SelectRow(int row) { RowSelected?.Invoke(this, new NSIndexPath { Row = row }); }
 	}
 
 	public class UITabBar : UIView { }
@@ -222,8 +212,6 @@ namespace UIKit
 		public UIViewController PresentedViewController { get; private set; }
 		public UIViewController PresentingViewController { get; private set; }
 		public UINavigationItem NavigationItem { get; } = new UINavigationItem();
-
-		public bool IsViewLoaded { get { return view != null; } }
 
 		/// <summary>
 		/// Loading the view does what a storyboard would: each [Outlet] property still null gets a
@@ -253,23 +241,20 @@ namespace UIKit
 				}
 				return view;
 			}
-			set { view = value; }
 		}
 
 		public virtual void ViewDidLoad() { }
 		public virtual void ViewWillAppear(bool animated) { }
-		public virtual void ViewDidAppear(bool animated) { }
 		public virtual void ViewWillDisappear(bool animated) { }
 		public virtual void ViewDidDisappear(bool animated) { }
 		public virtual void TouchesBegan(NSSet touches, UIEvent evt) { }
 		public virtual void PrepareForSegue(UIStoryboardSegue segue, NSObject sender) { }
 
-		/// <summary>Makes the controller show: loads its view, then ViewWillAppear and ViewDidAppear.</summary>
+		/// <summary>Makes the controller show: loads its view, then ViewWillAppear.</summary>
 		internal void Appear()
 		{
 			var loaded = View;
 			ViewWillAppear(true);
-			ViewDidAppear(true);
 		}
 
 		internal void Disappear()
@@ -334,15 +319,6 @@ namespace UIKit
 		public UIViewController TopViewController { get { return stack.LastOrDefault(); } }
 
 		public override void ViewWillAppear(bool animated) { TopViewController?.Appear(); }
-
-		public void PushViewController(UIViewController controller, bool animated)
-		{
-			TopViewController?.Disappear();
-			controller.NavigationController = this;
-			stack.Add(controller);
-			Console.WriteLine("[push] " + controller.GetType().Name);
-			controller.Appear();
-		}
 
 		public UIViewController PopViewController(bool animated)
 		{
