@@ -307,30 +307,21 @@ namespace UIKit
 
 	public class UINavigationController : UIViewController
 	{
-		readonly List<UIViewController> stack = new List<UIViewController>();
+		readonly UIViewController root;
 
 		public UINavigationController(UIViewController root)
 		{
 			root.NavigationController = this;
-			stack.Add(root);
+			this.root = root;
 		}
 
-		public UIViewController[] ViewControllers { get { return stack.ToArray(); } }
-		public UIViewController TopViewController { get { return stack.LastOrDefault(); } }
+		/// <summary>Nothing is ever pushed: the root is the only controller, and a pop finds none to remove.</summary>
+		public UIViewController[] ViewControllers { get { return new[] { root }; } }
+		public UIViewController TopViewController { get { return root; } }
 
 		public override void ViewWillAppear(bool animated) { TopViewController?.Appear(); }
 
-		public UIViewController PopViewController(bool animated)
-		{
-			if (stack.Count < 2)
-				return null;
-			var top = stack[stack.Count - 1];
-			stack.RemoveAt(stack.Count - 1);
-			Console.WriteLine("[pop] " + top.GetType().Name);
-			top.Disappear();
-			TopViewController.Appear();
-			return top;
-		}
+		public UIViewController PopViewController(bool animated) { return null; }
 	}
 
 	public class UIAlertAction : NSObject
