@@ -163,13 +163,13 @@ public class InsightsTests
 	{
 		Start();
 		Insights.Report(Thrown(new InvalidOperationException("warned")));
-		Insights.Report(new ArgumentException("failed", new FormatException("inner")), new Dictionary<string, string>(), ReportSeverity.Error);
+		Insights.Report(new ArgumentException("failed", new FormatException("inner")), new Dictionary<string, string> { { "screen", "main" } }, ReportSeverity.Error);
 		Insights.Report(new TimeoutException("paired"), "attempt", "3");
 		Communicate();
 
 		var crashes = At("crash");
 		Assert.Contains(crashes, j => j.Contains("\"warningLevel\":\"Warning\"") && j.Contains("\"type\":\"System.InvalidOperationException\",\"message\":\"warned\",\"stackTrace\":\"   at "));
-		Assert.Contains(crashes, j => j.Contains("\"warningLevel\":\"Error\"") && j.Contains("\"message\":\"failed\"") && j.Contains("\"innerException\":{\"type\":\"System.FormatException\",\"message\":\"inner\""));
+		Assert.Contains(crashes, j => j.Contains("\"warningLevel\":\"Error\"") && j.Contains("\"gatheredData\":{\"screen\":\"main\"}") && j.Contains("\"message\":\"failed\"") && j.Contains("\"innerException\":{\"type\":\"System.FormatException\",\"message\":\"inner\""));
 		Assert.Contains(crashes, j => j.Contains("\"gatheredData\":{\"attempt\":\"3\"}") && j.Contains("System.TimeoutException"));
 		Assert.All(crashes, j => Assert.Contains("\"appState\":{\"backgrounded\":false,\"memoryUse\":", j));
 	}
@@ -298,6 +298,7 @@ public class InsightsTests
 		Start();
 		Communicate();
 		Assert.Single(At("device"));
+		Assert.False(Reachability.IsAdHocWiFiNetworkAvailable());
 		Post(UIApplication.WillTerminateNotification);
 		Assert.Equal(Device.PlatformServices.GenerateHash(TinyJson.Serialize(HardwareDetector.DeviceInfoData)), File.ReadAllText(Path.Combine(Storage, Resources.StoredDeviceInfoHash)));
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.InsightsCore;
 using Xamarin.InsightsCore.Json;
@@ -265,7 +266,7 @@ namespace Xamarin.InsightsCore
 		}
 
 		/// <summary>
-		/// The extraData argument is not passed on to WebApi.
+		/// The extraData pairs go into ExtraInfo as text, attached to the exception.
 		/// </summary>
 		public void Report(Exception exception, IDictionary extraData, ReportSeverity warningLevel = ReportSeverity.Warning)
 		{
@@ -275,13 +276,18 @@ namespace Xamarin.InsightsCore
 				return;
 			}
 
+			var ei = new SerializeableExceptionInfo(exception)
+			{
+				ExtraInfo = extraData?.Keys.Cast<object>().ToDictionary(key => key.ToString(), key => extraData[key]?.ToString())
+			};
+
 			if (warningLevel == ReportSeverity.Error)
 			{
-				WebApi.SubmitExceptionAndSave(exception, warningLevel);
+				WebApi.SubmitExceptionAndSave(ei, warningLevel);
 			}
 			else
 			{
-				WebApi.SubmitException(exception, warningLevel);
+				WebApi.SubmitException(ei, warningLevel);
 			}
 
 			WebApi.QueueCommunication();

@@ -133,6 +133,8 @@ namespace Xamarin.InsightsCore
 			// general connectivity.
 			defaultRouteReachability = new NetworkReachability(IPAddress.Any);
 			defaultRouteReachability.SetNotification(OnChange);
+			// Ad-hoc WiFi networks use the link-local range 169.254.0.0/16.
+			adHocWiFiNetworkReachability = new NetworkReachability(new IPAddress(new byte[] { 169, 254, 0, 0 }));
 		}
 
 		/// <summary>

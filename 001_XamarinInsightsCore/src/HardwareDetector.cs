@@ -153,8 +153,8 @@ namespace Xamarin.InsightsCore
 		{
 			get
 			{
-				// Passing null asks about the file system of the home directory.
-				var fileAttributes = NSFileManager.DefaultManager.GetFileSystemAttributes(null);
+				// The file system of the app's home directory.
+				var fileAttributes = NSFileManager.DefaultManager.GetFileSystemAttributes(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile));
 				var freeSpaceSize = fileAttributes.FreeSize;
 				var bytesAvailable = (long)freeSpaceSize;
 				return bytesAvailable;

@@ -53,32 +53,41 @@ namespace Xamarin.InsightsCore
 
 				request.BeginGetRequestStream(result =>
 				{
-					// finish getting request stream
-					var reqstream = request.EndGetRequestStream(result);
-
-					// Closing the writer also closes the request stream, which finishes the
-					// request body.
-					using (var swriter = new StreamWriter(reqstream))
+					try
 					{
-						swriter.Write(blob.DataString);
-						swriter.Flush();
-						swriter.Close();
+						// finish getting request stream
+						var reqstream = request.EndGetRequestStream(result);
+
+						// Closing the writer also closes the request stream, which finishes the
+						// request body.
+						using (var swriter = new StreamWriter(reqstream))
+						{
+							swriter.Write(blob.DataString);
+							swriter.Flush();
+							swriter.Close();
+						}
+
+						request.BeginGetResponse(innerResult =>
+						{
+							try
+							{
+								ReadAndClose(request.EndGetResponse(innerResult));
+							} catch (Exception error)
+							{
+								(error as WebException)?.Response?.Close();
+							}
+							finally
+							{
+								Interlocked.Decrement(ref postsInFlight);
+							}
+
+						}, null);
 					}
-
-					request.BeginGetResponse(innerResult =>
+					catch (Exception)
 					{
-						try
-						{
-							ReadAndClose(request.EndGetResponse(innerResult));
-						} catch (Exception error)
-						{
-						}
-						finally
-						{
-							Interlocked.Decrement(ref postsInFlight);
-						}
-
-					}, null);
+						// No answer will come, so this post is no longer in flight.
+						Interlocked.Decrement(ref postsInFlight);
+					}
 
 				}, null);
 			}
@@ -100,18 +109,19 @@ namespace Xamarin.InsightsCore
 
 				request.BeginGetRequestStream(result =>
 				{
-					var requestStream = request.EndGetRequestStream(result);
-
-					WriteStringToStream(requestStream, json, compressionType);
-
 					try
 					{
+						var requestStream = request.EndGetRequestStream(result);
+
+						WriteStringToStream(requestStream, json, compressionType);
+
 						request.BeginGetResponse(innerResult =>
 						{
 							try
 							{
 								ReadAndClose(request.EndGetResponse(innerResult));
-							} catch (Exception) {
+							} catch (Exception error) {
+								(error as WebException)?.Response?.Close();
 							}
 						}, null);
 					} catch (Exception error) {

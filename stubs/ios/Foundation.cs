@@ -256,10 +256,10 @@ namespace Foundation
 	{
 		public static readonly NSFileManager DefaultManager = new NSFileManager();
 
-		/// <summary>Free space of the disk that holds the given path, or the home folder for null.</summary>
+		/// <summary>Free space of the disk that holds the given path; a null path throws.</summary>
 		public NSFileSystemAttributes GetFileSystemAttributes(string path)
 		{
-			var drive = new DriveInfo(Path.GetFullPath(path ?? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)));
+			var drive = new DriveInfo(Path.GetFullPath(path));
 			return new NSFileSystemAttributes { FreeSize = (ulong)drive.AvailableFreeSpace };
 		}
 	}
