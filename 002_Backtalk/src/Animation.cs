@@ -5,6 +5,7 @@ using CoreAnimation;
 #else
 using MonoTouch.UIKit;
 using MonoTouch.CoreGraphics;
+using MonoTouch.CoreAnimation;
 #endif
 
 namespace Backtalk

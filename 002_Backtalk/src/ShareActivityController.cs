@@ -8,13 +8,13 @@ namespace Backtalk
 		BacktalkViewController btk;
 
 		/// <summary>
-		/// Assigning a parent runs its share cleanup at once, before the sheet is shown.
+		/// The controller whose share cleanup runs once the sheet is dismissed.
 		/// </summary>
-		public BacktalkViewController Parent { set { value.ShareCompletion(); btk = value; } }
+		public BacktalkViewController Parent { set { btk = value; } }
 		public override void ViewDidDisappear (bool animated)
 		{
 			base.ViewDidDisappear (animated);
-			// Cleanup runs a second time on dismissal; ShareCompletion tolerates repeats.
+			// Cleanup runs on dismissal, after the user has shared.
 			btk.ShareCompletion();
 		}
 	}

@@ -86,7 +86,7 @@ namespace Backtalk
 		
 		public override void VungleSDKwillCloseAdWithViewInfo (NSDictionary viewInfo, bool willPresentProductSheet)
 		{
-			Debug.WriteLine("willCloseAdWithViewInfo:{0}");
+			Debug.WriteLine("willCloseAdWithViewInfo:{0}", viewInfo);
 		}
 		
 		public override void VungleSDKwillCloseProductSheet (NSObject productSheet)
