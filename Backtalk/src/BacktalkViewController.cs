@@ -116,7 +116,7 @@ namespace Backtalk
 			// Throws FormatException if the stored setting is not an integer; values below 5 are
 			// raised to exactly "5".
 			if (int.Parse(Backtalkator.GetSetting(Backtalkator.CLIPS_VIEWED)) < 5)
-				Backtalkator.A(Backtalkator.CLIPS_VIEWED, "5");
+				Backtalkator.SetSetting(Backtalkator.CLIPS_VIEWED, "5");
 			// Both share temp files are removed after any share path finishes; DeleteFile ignores
 			// files that are already gone.
 			DeleteFile(Backtalkator.EMAIL_FILE);

@@ -102,7 +102,7 @@ namespace Backtalk
 			return defs.StringForKey(key) ?? "0";
 		}
 
-		public static void A(string key, string value)
+		public static void SetSetting(string key, string value)
 		{
 			defs.SetString(value, key);
 		}
