@@ -155,9 +155,7 @@ namespace Xamarin.InsightsCore
 			{
 				// The file system of the app's home directory.
 				var fileAttributes = NSFileManager.DefaultManager.GetFileSystemAttributes(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile));
-				var freeSpaceSize = fileAttributes.FreeSize;
-				var bytesAvailable = (long)freeSpaceSize;
-				return bytesAvailable;
+				return (long)fileAttributes.FreeSize;
 			}
 		}
 

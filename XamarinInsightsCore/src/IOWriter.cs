@@ -13,8 +13,7 @@ namespace Xamarin.InsightsCore
 			var file = new FakeStream();
 			file.Write(bytes, 0, bytes.Length);
 			
-			var writeStream = file;
-			writeStream.Dispose();
+			file.Dispose();
 		}
 	}
 }
